@@ -67,9 +67,8 @@ public class AudioManager : MonoBehaviour
         if (source != null)
         {
             source.volume = 0.6f;
-            // Pitch is offset from the source's current pitch, not reset, so it drifts by up to
-            // ±0.15 each time the source is reused.
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            // Pitch is 1 plus a random offset of up to ±0.15, whatever the source played before.
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             // Throws if the clip array is empty.
             source.clip = cthulhuWaveSpawnSounds[Random.Range(0, cthulhuWaveSpawnSounds.Length)];
             source.Play();
@@ -81,7 +80,7 @@ public class AudioManager : MonoBehaviour
         if (source != null)
         {
             source.volume = 0.6f;
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             source.clip = harpoonFlightSounds[Random.Range(0, harpoonFlightSounds.Length)];
             source.Play();
         }
@@ -92,7 +91,7 @@ public class AudioManager : MonoBehaviour
         if (source != null)
         {
             source.volume = 0.75f;
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             source.clip = harpoonHitSounds[Random.Range(0, harpoonHitSounds.Length)];
             source.Play();
         }
@@ -103,7 +102,7 @@ public class AudioManager : MonoBehaviour
         if (source != null)
         {
             source.volume = 0.25f;
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             source.clip = harpoonSplashSounds[Random.Range(0, harpoonSplashSounds.Length)];
             source.Play();
         }
@@ -113,8 +112,8 @@ public class AudioManager : MonoBehaviour
         AudioSource source = getFreeAudioSource();
         if (source != null)
         {
-            // Volume is not set here, so the source keeps whatever volume its last sound used.
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            source.volume = 1;
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             source.clip = shipHitSounds[Random.Range(0, shipHitSounds.Length)];
             source.Play();
         }
@@ -125,7 +124,7 @@ public class AudioManager : MonoBehaviour
         if (source != null)
         {
             source.volume = 0.75f;
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             source.clip = waveHitSounds[Random.Range(0, waveHitSounds.Length)];
             source.Play();
         }
@@ -135,7 +134,8 @@ public class AudioManager : MonoBehaviour
         AudioSource source = getFreeAudioSource();
         if (source != null)
         {
-            source.pitch += Random.Range(-0.15f, 0.15f);
+            source.volume = 1;
+            source.pitch = 1 + Random.Range(-0.15f, 0.15f);
             source.clip = cthulhuRoarSounds[Random.Range(0, cthulhuRoarSounds.Length)];
             source.Play();
         }

@@ -38,8 +38,8 @@ public class CthulhuController : MonoBehaviour {
     public int cthulhuLifePoints = 1000;
     public int harpoonHitPoints = 20;
     public float rot = 5;
-    public float tentacleRotMax = 22.5f;
-    public float tentacleRotMin = 337.5f;
+    public float tentacleRotMax = 112.5f;
+    public float tentacleRotMin = 67.5f;
     public float waveForce = 20;
     public float whirlpoolForce = 10;
     public float wrathWaveForce = 40;
@@ -167,8 +167,8 @@ public class CthulhuController : MonoBehaviour {
     }
 
     void checkTentacleRotation(){
-        // Euler z is read back in 0–360, so the range runs through 0: up to 22.5 on one side and
-        // down to 337.5 (that is -22.5) on the other.
+        // Euler z is read back in 0–360; the range lies 22.5 either side of the rest angle 90, so
+        // it does not cross 0.
         if (activeTentacle.transform.localEulerAngles.z < tentacleRotMax && input.MoveTentacle.Value < 0) {
             activeTentacle.transform.localEulerAngles = new Vector3(0, 0, Mathf.Min(activeTentacle.transform.localEulerAngles.z + rot * Time.deltaTime, tentacleRotMax));
             lastMovingTentacleInputTime[activeTentacleIndex] = Time.time;

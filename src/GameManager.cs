@@ -15,7 +15,7 @@ public static class GameManager
     private static List<int> shipScores;
 
     /// <summary>
-    /// Must be called before a new join round, since join code only appends to ShipDevices.
+    /// Called when a new join round starts, since join code only appends to ShipDevices.
     /// </summary>
     public static void Reset()
     {

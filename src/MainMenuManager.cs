@@ -91,6 +91,7 @@ public class MainMenuManager : MonoBehaviour
         howToCanvas.alpha = 0;
         playerSelectionCanvas.alpha = 0;
 		optionsCanvas.alpha = 0;
+		resolutions = Screen.resolutions;
     }
 
     void Update()
@@ -109,8 +110,8 @@ public class MainMenuManager : MonoBehaviour
     #region Used during menu selection
 
     /// <summary>
-    /// Takes an int so Unity UI button events can call it; the value is cast to MenuType. Only
-    /// playerSelection does extra setup, other values just swap fades onto the current canvas.
+    /// Takes an int so Unity UI button events can call it; the value is cast to MenuType. Each value
+    /// fades its canvas in; How To, Options and Credits stay driven by MainMenuUpdate.
     /// </summary>
     public void ChangeMenu(int newMenu)
     {
@@ -119,7 +120,21 @@ public class MainMenuManager : MonoBehaviour
         currentCanvas.DOFade(0, 0.5f);
         switch ((MenuType)newMenu)
         {
+            case MenuType.main:
+                currentMenu = MenuType.main;
+                currentCanvas = mainMenuCanvas;
+                if (prevSelected != null)
+                {
+                    EventSystem.current.SetSelectedGameObject(prevSelected);
+                    prevSelected = null;
+                }
+            break;
             case MenuType.playerSelection:
+                // A join round starts empty.
+                GameManager.Reset();
+                devices.Clear();
+                left = right = false;
+                currentDevice = null;
                 playerIndex = 0;
                 currentMenu = MenuType.playerSelection;
                 currentCanvas = playerSelectionCanvas;
@@ -128,6 +143,17 @@ public class MainMenuManager : MonoBehaviour
                 // join the monster player.
                 delayTimer = SELECTION_DELAY;
                 startGameText.alpha = 0;
+            break;
+            case MenuType.howto:
+                currentCanvas = howToCanvas;
+            break;
+            case MenuType.options:
+                prevSelected = EventSystem.current.currentSelectedGameObject;
+                EventSystem.current.SetSelectedGameObject(resolutionButton.gameObject);
+                currentCanvas = optionsCanvas;
+            break;
+            case MenuType.credits:
+                currentCanvas = creditsCanvas;
             break;
         }
         currentCanvas.DOFade(1, 0.5f).SetDelay(0.3f);
@@ -176,6 +202,10 @@ public class MainMenuManager : MonoBehaviour
                 prev.onClick.Invoke();
             }
         }
+        else if (menuInput.cancel.WasPressed)
+        {
+            ChangeMenu((int)MenuType.main);
+        }
     }
 
     public void ExitButton()
@@ -192,7 +222,6 @@ public class MainMenuManager : MonoBehaviour
         // record of the state.
         fullScreen.text = fullScreen.text.ToLower().Contains("on") ? "off" : "on";
         fullScreenVal = fullScreen.text.ToLower().Contains("on");
-        // Indexes resolutions, which must be filled before this runs or the call throws.
         Screen.SetResolution(resolutions[resolutionIndex].width, resolutions[resolutionIndex].height, fullScreenVal);
     }
 
@@ -297,7 +326,7 @@ public class MainMenuManager : MonoBehaviour
             }            
         }
         //If it is Ship
-        else if (delayTimer <= 0)
+        else if (delayTimer <= 0 && GameManager.ShipDevices.Count < MAX_SHIPS)
         {
             for (int i = 0; i < InputManager.Devices.Count; i++)
             {
@@ -330,8 +359,7 @@ public class MainMenuManager : MonoBehaviour
                     devices.Add(currentDevice);
                     GameManager.ShipDevices.Add(currentDevice);
                     GameManager.ShipDevices.Add(currentDevice);
-                    // After the last pair playerIndex stays put, so later joins overwrite the last
-                    // status texts while ShipDevices keeps growing.
+                    // After the last pair playerIndex stays put; joins stop at MAX_SHIPS.
                     if (playerIndex < (selectCanvas.Length - 1))
                     {
                         selectCanvas[playerIndex].DOFade(0, 0.5f).SetDelay(0.5f);

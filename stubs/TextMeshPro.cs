@@ -1,0 +1,9 @@
+// Stand-in for TextMesh Pro (TMPro): a UI text.
+using UnityEngine;
+
+namespace TMPro {
+	public class TextMeshProUGUI : MonoBehaviour {
+		public string text = "";
+		public Transform rectTransform => transform;
+	}
+}
