@@ -13,10 +13,11 @@ using Object = UnityEngine.Object;
 
 /// <summary>Starts the game through the example's scenes, and reads what the tests look at.</summary>
 static class Play {
-	public static readonly List<AudioSource> Sounds = new List<AudioSource>();
+	/// <summary>The clips started, by name.</summary>
+	public static readonly List<string> Sounds = new List<string>();
 
 	static Play() {
-		AudioSource.Played += Sounds.Add;
+		AudioSource.Played += source => Sounds.Add(source.clip.name);
 	}
 
 	public static string Scene => SceneManager.GetActiveScene().name;
@@ -24,7 +25,7 @@ static class Play {
 	public static T Find<T>() where T : Component => Object.FindObjectOfType<T>();
 	public static Ship[] Ships => Find<GameplayManager>().ships;
 	public static int Count(string tag) => Object.FindObjectsOfType<waveScript>().Count(w => w.CompareTag(tag));
-	public static int Heard(string clip) => Sounds.Count(s => s.clip.name == clip);
+	public static int Heard(string clip) => Sounds.Count(s => s == clip);
 	public static int Lit(CthulhuController monster) => Array.FindIndex(monster.tentacleSkeleton, s => s.GetComponent<Outline>().enabled);
 
 	public static MainMenuManager Menu() {
