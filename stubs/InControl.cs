@@ -68,7 +68,7 @@ namespace InControl {
 		public static void AttachDevice(InputDevice device) => Devices.Add(device);
 
 		/// <summary>Called by the engine at the end of each frame: what is held now was pressed before.</summary>
-		public static void EndFrame() {
+		internal static void EndFrame() {
 			foreach (var control in Devices.Append(InputDevice.Null).SelectMany(d => d.controls.Values))
 				control.EndFrame();
 		}
