@@ -39,12 +39,15 @@ public static class Scenes {
 
 	public static InputControl Pad(int player, InputControlType control) => InputManager.Devices[player - 1].GetControl(control);
 
-	/// <summary>Holds the control for one frame.</summary>
-	public static void Tap(int player, InputControlType control) {
+	/// <summary>Holds the control for that long, then lets it go.</summary>
+	public static void Hold(int player, InputControlType control, float seconds) {
 		Pad(player, control).Value = 1;
-		Run(1 / 60f);
+		Run(seconds);
 		Pad(player, control).Value = 0;
 	}
+
+	/// <summary>Holds the control for one frame.</summary>
+	public static void Tap(int player, InputControlType control) => Hold(player, control, 1 / 60f);
 
 	static void MainMenu() {
 		Make<EventSystem>("EventSystem", null);

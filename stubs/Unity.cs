@@ -159,8 +159,9 @@ namespace UnityEngine {
 		public Vector3 localPosition { get => local; set => local = value; }
 		public Vector3 localScale { get => scale; set => scale = value; }
 		public Vector3 localEulerAngles { get => Quaternion.Euler(0, 0, angle).eulerAngles; set => angle = value.z; }
-		float worldAngle => (parent == null ? 0 : parent.worldAngle) + angle;
-		public Quaternion rotation { get => Quaternion.Euler(0, 0, worldAngle); set => angle = value.eulerAngles.z - (worldAngle - angle); }
+		float parentAngle => parent == null ? 0 : parent.worldAngle;
+		float worldAngle => parentAngle + angle;
+		public Quaternion rotation { get => Quaternion.Euler(0, 0, worldAngle); set => angle = value.eulerAngles.z - parentAngle; }
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parent == null ? scale : Multiply(parent.lossyScale, scale, false);
 		public Vector3 up => Turn(new Vector3(0, 1), worldAngle);
@@ -175,7 +176,7 @@ namespace UnityEngine {
 			var (where, turn, size) = (position, worldAngle, lossyScale);
 			Attach(newParent);
 			position = where;
-			angle = turn - (worldAngle - angle);
+			angle = turn - parentAngle;
 			scale = parent == null ? size : Multiply(size, parent.lossyScale, true);
 		}
 

@@ -31,9 +31,9 @@ public class FightTests {
 		Assert.Equal(0, Play.Lit(monster));
 
 		var tentacle = monster.tentacles[0].transform;
-		Play.Hold(1, RightStickLeft, 6);
+		Hold(1, RightStickLeft, 6);
 		Assert.Equal(112.5f, tentacle.localEulerAngles.z, 3);
-		Play.Hold(1, RightStickRight, 10);
+		Hold(1, RightStickRight, 10);
 		Assert.Equal(67.5f, tentacle.localEulerAngles.z, 3);
 		Run(6.5f);
 		Assert.Equal(90, tentacle.localEulerAngles.z, 3);
@@ -91,7 +91,7 @@ public class FightTests {
 		Assert.Equal(new[] { 5 }, GameManager.ShipScores);
 
 		// Ship 1 turns its back to the monster, then fires.
-		Play.Hold(2, RightStickLeft, 1);
+		Hold(2, RightStickLeft, 1);
 		Tap(2, RightBumper);
 		Run(2);
 		Assert.Empty(Object.FindObjectsOfType<Harpoon>());
@@ -118,9 +118,9 @@ public class FightTests {
 
 		// Ship 1 faces east: the right stick turns it north, then pushes it ahead.
 		ship = Play.Ships[1];
-		Play.Hold(2, RightStickLeft, 1);
+		Hold(2, RightStickLeft, 1);
 		Assert.Equal(0, Mathf.Repeat(ship.transform.eulerAngles.z + 1, 360) - 1, 1);
-		Play.Hold(2, RightStickUp, 1);
+		Hold(2, RightStickUp, 1);
 		Assert.InRange(ship.transform.position.y, 1, 6);
 		Assert.Equal(-6, ship.transform.position.x, 1);
 	}

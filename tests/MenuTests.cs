@@ -23,7 +23,7 @@ public class MenuTests {
 		var menu = Play.Menu();
 		Tap(1, DPadDown);
 		Assert.Equal("How To", Play.Selected);
-		Play.Hold(1, LeftStickUp, 0.3f);
+		Hold(1, LeftStickUp, 0.3f);
 		Assert.Equal("Play", Play.Selected);
 		Tap(1, Action1);
 		Run(1);

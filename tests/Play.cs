@@ -46,10 +46,4 @@ static class Play {
 		Sounds.Clear();
 		return Find<CthulhuController>();
 	}
-
-	public static void Hold(int player, InputControlType control, float seconds) {
-		Scenes.Pad(player, control).Value = 1;
-		Scenes.Run(seconds);
-		Scenes.Pad(player, control).Value = 0;
-	}
 }
