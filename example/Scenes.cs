@@ -23,6 +23,7 @@ public static class Scenes {
 			InputManager.AttachDevice(new InputDevice());
 		}
 		Application.hasQuit = false;
+		Time.timeScale = 1;
 		Engine.RegisterScene("MainMenu", MainMenu);
 		Engine.RegisterScene("Loading", Loading);
 		Engine.RegisterScene("Gameplay", Gameplay);

@@ -263,9 +263,9 @@ public class CthulhuController : MonoBehaviour {
         if(isAlive) {
             // Clamped at zero. Death is handled only once because isAlive turns false.
             cthulhuLifePoints = Mathf.Max(cthulhuLifePoints - harpoonHitPoints, 0);
+            healthBar.DOValue(cthulhuLifePoints, 0.3f, true);
 
             if (cthulhuLifePoints > 0){
-                healthBar.DOValue(cthulhuLifePoints, 0.3f, true);
                 currentWrathHits++;
             } else {
                 isAlive = false;

@@ -49,16 +49,16 @@ public class IngameUIManager : MonoBehaviour
         {
             if (!countDown)
             {
-				// Uses scaled time, so with timeScale 0 this delay never runs out.
-				endGameDelay -= Time.deltaTime;
+				// Unscaled time, so the delay also runs out while paused.
+				endGameDelay -= Time.unscaledDeltaTime;
 				if (endGameDelay > 0)
 				{
 					return;
 				}
 
                 // Tweens restart every frame after the delay; the end state is the same each time.
-                retry.transform.DOScale(Vector3.one, 0.5f);
-                mainMenu.transform.DOScale(Vector3.one, 0.5f);
+                retry.transform.DOScale(Vector3.one, 0.5f).SetUpdate(true);
+                mainMenu.transform.DOScale(Vector3.one, 0.5f).SetUpdate(true);
 				
 				//Check if UI element is selected
 				if (EventSystem.current.currentSelectedGameObject == null)
@@ -67,7 +67,7 @@ public class IngameUIManager : MonoBehaviour
 				}
 
 				//Manual Navigation
-				delayTimer -= Time.deltaTime;
+				delayTimer -= Time.unscaledDeltaTime;
 
 				if (menuInput.move.Value.y < -MOV_DELAY && delayTimer <= 0)
 				{

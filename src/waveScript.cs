@@ -8,6 +8,7 @@ public class waveScript : MonoBehaviour
 	public SpriteAnimator spriteAnimator;
 	public SpriteRenderer[] sRenderer;
 	private Rigidbody2D rb;
+	private bool hit;
 
 	public ParticleSystem ps;
 	public float lifeDistance = 10f;
@@ -37,6 +38,11 @@ public class waveScript : MonoBehaviour
 
 	// Collision
 	void OnTriggerEnter2D(Collider2D collider) {
+		// Splashes once, though another collider may touch it before it is removed.
+		if (hit) {
+			return;
+		}
+		hit = true;
 
 		if (ps != null) {
 			ps.Stop();

@@ -140,6 +140,19 @@ public class FightTests {
 		Assert.Equal("Loading", Play.Scene);
 		Run(3.5f);
 		Assert.Equal("Gameplay", Play.Scene);
+
+		// Paused after the countdown, the menu still shows and answers.
+		Run(3.5f);
+		Time.timeScale = 0;
+		Run(2.6f);
+		Assert.True(Play.Find<IngameUIManager>().retry.transform.localScale.x > 0.5f);
+		Tap(1, DPadDown);
+		Run(0.3f);
+		Assert.Equal("Main Menu", Play.Selected);
+		Tap(1, Action1);
+		Run(1.1f);
+		Assert.Equal("Loading", Play.Scene);
+		Assert.Equal(1, Time.timeScale);
 	}
 
 	[Fact]
