@@ -149,7 +149,7 @@ public static class Scenes {
 			// Round the monster, 6 away, facing it.
 			float angle = 90 + i * 90;
 			var ship = manager.ships[i] = Make<Ship>("Ship " + i, null);
-			ship.transform.position = new Vector3(6 * Mathf.Cos(0.017453292f * angle), 6 * Mathf.Sin(0.017453292f * angle));
+			ship.transform.position = new Vector3(6 * Mathf.Cos(Mathf.Deg2Rad * angle), 6 * Mathf.Sin(Mathf.Deg2Rad * angle));
 			ship.transform.eulerAngles = new Vector3(0, 0, angle + 90);
 			ship.gameObject.layer = ShipLayer;
 			ship.gameObject.AddComponent<Rigidbody2D>();

@@ -55,6 +55,7 @@ namespace UnityEngine {
 	}
 
 	public static class Mathf {
+		public const float Deg2Rad = (float)Math.PI / 180f;
 		public static int Max(int a, int b) => Math.Max(a, b);
 		public static float Max(float a, float b) => Math.Max(a, b);
 		public static float Min(float a, float b) => Math.Min(a, b);
