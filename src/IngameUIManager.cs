@@ -105,7 +105,7 @@ public class IngameUIManager : MonoBehaviour
         if (countDown)
         {
             // Rounds, so with seconds = 4 the display shows 4 until 3.5 s remain.
-            int currentSeconds = (int)Mathf.RoundToInt(seconds);
+            int currentSeconds = Mathf.RoundToInt(seconds);
             if(prevSeconds != currentSeconds)
             {
                 prevSeconds = currentSeconds;
@@ -146,7 +146,7 @@ public class IngameUIManager : MonoBehaviour
             // One extra second, e.g. s = 3 starts at 4 and reaches 1 as GameplayManager's 3 s
             // count ends.
             seconds = s + 1;
-            prevSeconds = (int)Mathf.RoundToInt(seconds);
+            prevSeconds = Mathf.RoundToInt(seconds);
         }
     }
 
