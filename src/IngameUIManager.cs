@@ -91,11 +91,11 @@ public class IngameUIManager : MonoBehaviour
 				}
 				else if (menuInput.submit.WasPressed)
 				{
-					var prev = EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
+					var button = EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
 
-					if (prev != null)
+					if (button != null)
 					{
-						prev.onClick.Invoke();
+						button.onClick.Invoke();
 					}
 				}
 				}
