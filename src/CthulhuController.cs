@@ -241,7 +241,8 @@ public class CthulhuController : MonoBehaviour {
             activeWrath = true;
             for (int i = 0; i < maxWrathWaves; i++) {
                 // With 120 waves they sit 3 degrees apart on a circle of radius wrathDistance. The
-                // integer i*360/maxWrathWaves drops fractions when 360 is not a multiple of the count.
+                // rotation's integer i*360/maxWrathWaves drops fractions when 360 is not a multiple
+                // of the count; the position works in float.
                 Vector2 v = new Vector2(transform.position.x + wrathDistance * Mathf.Cos(Mathf.Deg2Rad * i*360/maxWrathWaves), transform.position.y + wrathDistance * Mathf.Sin(Mathf.Deg2Rad * i * 360 / maxWrathWaves));
                 var bullet = Instantiate(wrathWave, v, Quaternion.Euler(0, 0, i*360/maxWrathWaves));
                 bullet.transform.SetParent(null);
